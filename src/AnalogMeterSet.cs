@@ -1,0 +1,249 @@
+namespace MelviRix.Graph.Monitor
+{
+    using System.Drawing;
+    using MelviRix.Data.Core;
+    using MelviRix.Graph.Core;
+    using MelviRix.Platform;
+    using MelviRix.Platform.Drawer;
+    using MelviRix.Graph.Core.UI;
+
+    /// <summary>
+    /// Panel combining a title, the analog meter, a digital readout and four alarm lamps over a
+    /// flashing gradient background.
+    /// </summary>
+    internal class AnalogMeterSet : GraphGroup
+    {
+        private const int margin = 3;
+        private const int signalNum = 4;
+        private const int meterSetUpdateFreq = 2;
+        private const double defaultMeterSetRatio = 1.2;
+        private const double titleHeightRatio = 0.125;
+        private const double digitHeightRatio = 0.125;
+
+        private SKMeterSet skin;
+        /// <summary>
+        /// The flash bitmaps are static and shared by all instances. They are built once from the
+        /// skin of whichever instance draws first.
+        /// </summary>
+        private static PBitmap[] alarmFlashBitmaps;
+        private static PBitmap[] normalFlashBitmaps;
+
+        private readonly PColor normalDownColor = new PColor(98, 196, 0); 
+        private readonly PColor normalTopColor = new PColor(15, 57, 0); 
+        private readonly PColor alarmDownColor = PColor.Red; 
+        private readonly PColor alarmTopColor = new PColor(64, 0, 0);
+
+        private Signal[] signal = new Signal[signalNum];
+        private Title    title;
+        protected IChannel channel;
+        private bool showAlarm = true;
+        private SimpleDigital digital;
+        private AnalogMeter meter;
+
+ 
+        public AnalogMeterSet(GraphObj parent = null, int x = 0, int y = 0, int width = 0, int height = 0, IChannel channel = null) : base(parent, x, y, width, height, 1, FillMode.NoFill)
+        {
+            SKMeterSet meterSkin = default(SKMeterSet);
+            meterSkin.gradRadiusScale.hScale = 1.6f;
+            meterSkin.gradRadiusScale.vScale = 0.8f;
+            meterSkin.centerOffsetScale.hScale = 1.1f;
+            meterSkin.centerOffsetScale.vScale = 0.0f;
+            meterSkin.offsetScale.hScale = 0.1f;
+            meterSkin.offsetScale.vScale = 0.0f;
+            meterSkin.background = new PColor(DigitalColor.Back.R, DigitalColor.Back.G, DigitalColor.Back.B);
+            meterSkin.offset = new PColor(DigitalColor.Offset.R, DigitalColor.Offset.G, DigitalColor.Offset.B);
+            meterSkin.borderLine = new PColor(DigitalColor.BorderLine.R, DigitalColor.BorderLine.G, DigitalColor.BorderLine.B);
+            meterSkin.bmpHeight = 200;
+            meterSkin.bmpWidth = 200;
+            // flashNum is the number of gradient frames per bitmap set. Both arrays are sized by
+            // it.
+            meterSkin.flashNum = 10;
+            this.skin = meterSkin;
+
+            this.channel = channel;
+            this.BackColor = this.skin.background;
+            this.CreateGraphObj();
+        }
+        
+
+        public void SetChannel(IChannel channel)
+        {
+            this.channel = channel;
+            // The new channel is passed on to every child, so they all show the same channel.
+            this.SetChannel();
+        }
+
+        public void SetTitelWaveColor(PColor color)
+        {
+            this.title.WaveColor = color;
+        }
+
+        public void SetDigitalFormat(DigitFormat format)
+        {
+            this.meter.SetFormat(format);
+            this.digital.SetFormat(format);
+        }
+
+        public void SetMinMax(double min, double max)
+        {
+            // The meter and the readout must share limits. Both are always set together.
+            this.meter.SetMinMax(min, max);
+            this.digital.SetMinMax(min, max);
+        }
+
+        public void SetLabelMode(LabelMode mode)
+        {
+            this.title.LabelMode = mode;
+        }
+
+        public void SetAlarmVisible(bool visible)
+        {
+            this.showAlarm = visible;
+        }
+
+        public override void DrawPrivate(object dc)
+        {
+            // Bitmaps are created lazily because a drawing context is needed to build them.
+            if (alarmFlashBitmaps == null || normalFlashBitmaps == null) this.CreateFlashBitmaps(dc);
+
+            Rectangle rect = new Rectangle();
+            this.GetLocation(ref rect);
+            byte paramTrans = 0;
+            DataStatus status = default(DataStatus);
+            double reg = default(double);
+            bool alarmOn = false;
+            bool hold = false;
+
+            if (this.channel != null)
+            {
+                this.channel.GetData(ref reg, ref status, ref paramTrans);
+                // Any non-zero parameter transition counts as an active alarm and switches to the
+                // red bitmap set.
+                alarmOn = (paramTrans > 0);
+                hold = this.channel.GetAlarmHold();
+            }
+
+            if (dc != null) this.Erase(dc);
+
+            this.DrawBackgound(dc, rect, hold, alarmOn);
+        }
+
+        public override void ArrangePrivate()
+        {
+            // タイトル矩形計算
+            int height1 = (int)(Rect.Height * titleHeightRatio);
+            // The title and the readout each take one eighth of the panel height.
+            int height3 = (int)(Rect.Height * digitHeightRatio);
+            int lMargin = margin;
+            int tMargin = margin;
+
+            title.Rect = new Rectangle(lMargin, tMargin, Rect.Width - margin*2, height1);
+
+            // メータ矩形計算
+            int lMeter = margin;
+            int tMeter = height1 + margin * 2;
+            int height2 = 0;
+            int height4 = 0;
+
+
+            if (this.showAlarm)
+            {
+                height2 = height1;
+                // Lamps are square with the title's height, but they shrink so that four of them
+                // plus 15 px fit in the width.
+                if (height2 * signalNum + 15 > Rect.Width)
+                {
+                    height2 = (Rect.Width - 15) / signalNum;
+                }
+                // The meter gets whatever height remains after the title, lamps, readout and 15 px
+                // of margins.
+                height4 = Rect.Height - height1 - height2 - height3 - 15;
+                meter.Rect = new Rectangle(lMeter, tMeter, Rect.Width - margin*2, height4);
+                digital.Rect = new Rectangle(lMeter, tMeter + height4 + margin*2, Rect.Width - margin*2, height3);
+
+                for (int i = 0; i < signalNum; i++)
+                {
+                    int signalTop = Rect.Height - tMargin - height2;
+                    // Leftover width is shared evenly as a gap between lamps, with half a gap
+                    // before the first one.
+                    int signalOffsetX = (Rect.Width - 15 - height2 * signalNum)/ signalNum;
+                    int signalLeft = signalOffsetX/2 + (tMargin + height2 + signalOffsetX) * i + tMargin;
+                    signal[i].Rect = new Rectangle(signalLeft, signalTop, height2, height2);
+                }
+            }
+            else
+            {
+                height2 = 0;
+                // Without lamps, 12 px of margin are reserved instead of 15, and the lamps
+                // collapse to zero size.
+                height4 = Rect.Height - height1 - height2 - height3 - 12;
+
+                meter.Rect = new Rectangle(lMeter, tMeter, Rect.Width - margin*2, height4);
+                digital.Rect = new Rectangle(lMeter, tMeter + height4 + margin*2, Rect.Width - margin*2, height3);
+
+
+                for (int i = 0; i < signalNum; i++) signal[i].Rect = new Rectangle(0, 0, height2, height2);
+            }
+        }
+
+        private void DrawBackgound(object dc, Rectangle rect, bool hold, bool alarmOn)
+        {
+            // The frame index ping-pongs through the frames. With flashNum 10, the period is 18
+            // and counts 10..17 map back to frames 8..1, so the ends are not shown twice.
+            int period = (skin.flashNum * 2) - 2;
+            // The pane's flash counter is divided by 2, so the frame advances every second tick.
+            int no = GetPane().flashCounter / meterSetUpdateFreq % period;
+            // Without hold, a fixed middle frame is shown: (10-1)/2 = 4.
+            int normalNo = (skin.flashNum - 1)/meterSetUpdateFreq;
+
+            if (hold)
+            {
+                // Only while the alarm is held does the background animate.
+                normalNo = no % skin.flashNum;
+                if (no >= skin.flashNum) normalNo = skin.flashNum - 2 - normalNo;
+            }
+
+            PBitmap bmp = alarmOn ? alarmFlashBitmaps[normalNo] : normalFlashBitmaps[normalNo];
+            DrawIF.DrawBitmap(dc, bmp, rect, new Rectangle(0, 0, skin.bmpWidth, skin.bmpHeight));
+            DrawIF.DrawRectangle(dc, new PColor(127, 255, 0), rect);
+        }
+
+        private void CreateFlashBitmaps(object dc)
+        {
+            normalFlashBitmaps = new PBitmap[skin.flashNum];
+            alarmFlashBitmaps = new PBitmap[skin.flashNum];
+            GradientBitmapManger.CreateAnimationBmp(dc, ref skin, normalDownColor, normalTopColor, normalFlashBitmaps);
+            GradientBitmapManger.CreateAnimationBmp(dc, ref skin, alarmDownColor, alarmTopColor, alarmFlashBitmaps);
+        }
+
+        private double GetWHRatio()
+        {
+            return  defaultMeterSetRatio;
+        }
+
+        private void CreateGraphObj()
+        {
+            for (int i = 0; i < signalNum; i++)
+            {
+                // Each lamp is bound to one alarm index, 0 to 3.
+                this.signal[i] = new Signal(this, 0, 0, 30, 30, this.channel, i);
+            }
+
+            this.title = new Title(this, 0, 0, 200, 200, this.channel, PColor.Red, PColor.White);
+            this.meter = new AnalogMeter(this, 0, 0, 0, 0, this.channel);
+            this.digital = new SimpleDigital(this, 0, 0, 200, 200, this.channel);
+        }
+
+        private void SetChannel()
+        {
+            for (int i = 0; i < signalNum; i++)
+            {
+                this.signal[i].SetChannel(this.channel);
+            }
+
+            this.title.SetChannel(this.channel);
+            this.meter.SetChannel(this.channel);
+            this.digital.SetChannel(this.channel);
+        }
+    }
+}
