@@ -79,7 +79,7 @@ namespace MelviRix.Graph.Monitor
             this.pinchScales = new float[] { 0.4f, 0.6f, 0.8f, 1f, 1.2f, 1.4f, 1.6f, 1.8f };
             this.widthHeightRatio = 0.8;
             this.BackColor = new PColor((int)DigitalColor.BoardBack.R, (int)DigitalColor.BoardBack.G, (int)DigitalColor.BoardBack.B);
-            this.fillMode = MelviRix.Platform.FillMode.FILL;
+            this.fillMode = MelviRix.Platform.FillMode.Fill;
             this.borderWidth = borderWidth;
             this.CreateDigitalMeterSets();
         }
@@ -90,8 +90,8 @@ namespace MelviRix.Graph.Monitor
         /// <param name="dc"></param>
         public override void DrawPrivate(Object dc)
         {
-            Rectangle rect;
-            this.GetLocation(out rect);
+            Rectangle rect = new Rectangle();
+            this.GetLocation(ref rect);
             PColor white, black;
             DrawHelper.GetShadeColor(BackColor, out white, out black);
 
@@ -99,7 +99,7 @@ namespace MelviRix.Graph.Monitor
             {
                 int bdw = (borderWidth & 0xffff);
                 bdw /= 2;
-                if (fillMode == FillMode.FILL)
+                if (fillMode == FillMode.Fill)
                 {
                     MelviRix.Platform.Drawer.DrawIF.FillShadowedRect(dc, rect, bdw, BackColor, black, black);
                 }
@@ -113,7 +113,7 @@ namespace MelviRix.Graph.Monitor
             else
             {
                 int bdw = (borderWidth & 0xffff);
-                if (fillMode == MelviRix.Platform.FillMode.FILL)
+                if (fillMode == MelviRix.Platform.FillMode.Fill)
                 {
                     MelviRix.Platform.Drawer.DrawIF.FillShadowedRect(dc, rect, bdw, BackColor, black, black);
                 }

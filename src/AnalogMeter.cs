@@ -48,7 +48,7 @@ namespace MelviRix.Graph.Monitor
 			GetLocation(ref rect);
 			
             double reg = 0;
-            DataStatus status =  DataStatus.NotAvailable;
+            DataStatus status =  DataStatus.DataStatus_Invalid;
             byte paramTrans = 0;
             if (this.channel!=null) this.channel.GetData(ref reg, ref status, ref paramTrans);
             int xAlign = rect.Left;
@@ -252,7 +252,7 @@ namespace MelviRix.Graph.Monitor
 
                 // Alarm arcs are skipped when there is no valid data. Only level, rate and
                 // open/close types get an arc.
-                if (status != DataStatus.NotAvailable)
+                if (status != DataStatus.DataStatus_Invalid)
                 {
 					for (int i = 0; i < alarmNum; i++)
 					{
@@ -320,7 +320,7 @@ namespace MelviRix.Graph.Monitor
                 // The needle is drawn only for good data or an open/close state. Other statuses
                 // leave the dial without a needle.
                 switch (status) {
-                case DataStatus.Good:
+                case DataStatus.DataStatus_Normal:
                 case DataStatus.Close:
                 case DataStatus.Open:
                     DrawHand(drawContext, cX, cY, w, h, min, max, value, status, skin.handColor);
@@ -357,7 +357,7 @@ namespace MelviRix.Graph.Monitor
             if (this.channel != null)
             {
                 int deci = this.channel.GetDeciPos();
-                if (this.valueFormatType == DigitFormat.Fixed)
+                if (this.valueFormatType == DigitFormat.FFormat)
                     format = "F" + deci;
                 else format = "E" + deci;
             }
@@ -528,9 +528,9 @@ namespace MelviRix.Graph.Monitor
                 if (min > max) dir = !dir;
 
                 if (dir)
-                    angle2 = GetMeterAngle(min, max, min);
-                else
                     angle2 = GetMeterAngle(min, max, max);
+                else
+                    angle2 = GetMeterAngle(min, max, min);
 
                 int xx1 = (int)Math.Floor(w * Math.Cos(angle) + cX + 0.5);
                 int yy1 = (int)Math.Floor(h * Math.Sin(angle) + cY + 0.5);

@@ -372,7 +372,7 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
 
             if (status == DataStatus.DataStatus_Normal)
             {
-                if (valueFormatType == DigitFormat.FormatType && dimensionAutoConvert && channel != null)
+                if (valueFormatType == DigitFormat.FFormat && dimensionAutoConvert && channel != null)
                 {
                     string valueUnit = "";
                     DataHelper.ConvertValueToString(value, status, channel.GetDeciPos(), unitStr, out valueStr, out valueUnit);
@@ -408,7 +408,7 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
             if (channel != null)
             {
                 int deciPos = (int)channel.GetDeciPos();
-                if (valueFormatType == DigitFormat.FormatType)
+                if (valueFormatType == DigitFormat.FFormat)
                 {                   
                     // The channel's decimal count sets the digits; with no channel four fixed
                     // decimals are used.

@@ -209,7 +209,7 @@ namespace MelviRix.Graph.Monitor
         public override void OnTimer(TimerType type)
         {
             //alarmFlush
-            if (type == TimerType.TimerType_1 && (GetPane().flashCounter % meterSetUpdateFreq) == 0)
+            if (type == TimerType.DISPLAY1 && (GetPane().flashCounter % meterSetUpdateFreq) == 0)
             {
                 if (showAlarm)
                     Display();

@@ -198,7 +198,7 @@ namespace MelviRix.Graph.Monitor
 			title = new Title(this, 0, 0, 200, 200, channel, PColor.Red, PColor.White);
 			// Readout starts with range -2 to 2, four places and unit "V" until the setters change
 			// them.
-			digital = new Digital(this, 0, 0, 200, 200, -2, 2, DataStatus.OK, 4, "V", channel);
+			digital = new Digital(this, 0, 0, 200, 200, -2, 2, DataStatus.DataStatus_Normal, 4, "V", channel);
 		}
 
 		void SetChannel()

@@ -47,9 +47,9 @@ namespace MelviRix.Graph.Monitor
 			DrawIF.FillRectangle(drawContext, PColor.Gray, new Rectangle(0, 0, rect.Width, rect.Height));
 
 			double value = 0;
-			// With no channel the status stays OverRange, so the status label is shown instead of
+			// With no channel the status stays DataStatus_Bigger, so the status label is shown instead of
 			// a zero.
-			DataStatus status = DataStatus.OverRange;
+			DataStatus status = DataStatus.DataStatus_Bigger;
 			byte alarmStatus = 0;
 			if (channel != null)
 			{
@@ -131,7 +131,7 @@ namespace MelviRix.Graph.Monitor
 		void DrawValue(object drawContext, Rectangle rect, double value, DataStatus status)
 		{
 			string valueStr = "";
-			if (status == DataStatus.OK)
+			if (status == DataStatus.DataStatus_Normal)
 			{
 				valueStr = value.ToString(GetValueFormat());
 			}
