@@ -182,6 +182,14 @@ namespace MelviRix.Monitor.Tests
             Color lower = screen.Pixel(cx, cy + lamp.Height / 4);
             Assert.Equal(Color.FromArgb(255, 0, 0, 0), lower);
             Assert.True(upper.R > 40 && upper.R == upper.G && upper.G == upper.B, upper.ToString());
+
+            screen.Manager.Rect = new Rectangle(0, 0, 200, 150);
+            screen.Pane.Resize(200, 150);
+            screen.Digital.Display();
+            GraphObj used = screen.Tiles[0].children[0];
+            Rectangle label = Screen.Location(used);
+            label.Inflate(-2, -2);
+            Assert.Equal(DrawIF.CaclSuitableFontSize(screen.Pane.BackDC(), label, "H", FontStyle.Regular), used.FontSize);
         }
 
         [Fact]

@@ -36,6 +36,7 @@ namespace MelviRix.Graph.Core
         public EventHandler SizeChanged;
         public FillMode fillMode = FillMode.NoFill;
         public int borderWidth;
+        private Size arrangedSize;
 
         public int FontSize { get; set; }
         public bool Visible { get; set; }
@@ -150,10 +151,19 @@ namespace MelviRix.Graph.Core
         }
 
         /// <summary>
-        /// Lays out this object, then its visible children.
+        /// Lays out this object, then its visible children; SizeChanged is raised first when the size differs
+        /// from the last layout.
         /// </summary>
         public virtual void Arrange()
         {
+            if (Rect.Size != arrangedSize)
+            {
+                arrangedSize = Rect.Size;
+                if (SizeChanged != null)
+                {
+                    SizeChanged(this, EventArgs.Empty);
+                }
+            }
             ArrangePrivate();
             foreach (GraphObj child in children)
             {
