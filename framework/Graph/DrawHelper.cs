@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using MelviRix.Platform;
 using MelviRix.Platform.Drawer;
 
@@ -70,17 +69,8 @@ namespace MelviRix.Graph.Core
 
                 float cx = w * (skin.centerOffsetScale.hScale - skin.offsetScale.hScale * i);
                 float cy = h * (skin.centerOffsetScale.vScale - skin.offsetScale.vScale * i);
-                using (GraphicsPath path = new GraphicsPath())
-                {
-                    path.AddEllipse(cx - rx, cy - ry, rx * 2, ry * 2);
-                    using (PathGradientBrush brush = new PathGradientBrush(path))
-                    {
-                        brush.CenterPoint = new PointF(cx, cy);
-                        brush.CenterColor = downColor.ToColor();
-                        brush.SurroundColors = new Color[] { topColor.ToColor() };
-                        ((Graphics)bmpDC).FillPath(brush, path);
-                    }
-                }
+                Rectangle ellipse = new Rectangle((int)(cx - rx), (int)(cy - ry), (int)(rx * 2), (int)(ry * 2));
+                DrawIF.FillEllipse(bmpDC, ellipse, new PColor[] { downColor, topColor }, new float[] { 0, 1 });
 
                 DrawIF.DrawRectangle(bmpDC, skin.borderLine, rect, 2);
                 rect.Inflate(-2, -2);
