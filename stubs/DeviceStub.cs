@@ -16,9 +16,9 @@ namespace DeviceStub
             get { return tags.Count; }
         }
 
-        public TagInfo[] Tags
+        public IList<TagInfo> Tags
         {
-            get { return tags.ToArray(); }
+            get { return tags; }
         }
 
         public IChannel GetChannel(int index)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace MelviRix.Data.Core
 {
     /// <summary>
@@ -89,7 +91,7 @@ namespace MelviRix.Data.Core
     public interface IDataProvider
     {
         int TagNum { get; }
-        TagInfo[] Tags { get; }
+        IList<TagInfo> Tags { get; }
         IChannel GetChannel(int index);
     }
 }
