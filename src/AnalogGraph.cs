@@ -184,7 +184,7 @@ namespace MelviRix.Graph.Monitor
                 if (pinchScaleIndex + 1 < pinchScales.Length && pinchGesture.Scale > pinchScales[pinchScaleIndex + 1])
                 {
                     ZoomIn();
-                    while (pinchScaleIndex + 1 < pinchScales.Length && pinchGesture.Scale > pinchScales[pinchScaleIndex])
+                    while (pinchScaleIndex + 1 < pinchScales.Length && pinchGesture.Scale > pinchScales[pinchScaleIndex + 1])
                     {
                         pinchScaleIndex++;
                     }
@@ -192,7 +192,7 @@ namespace MelviRix.Graph.Monitor
                 else if (pinchScaleIndex > 0 && pinchGesture.Scale < pinchScales[pinchScaleIndex - 1])
                 {
                     ZoomOut();
-                    while (pinchScaleIndex > 0 && pinchGesture.Scale < pinchScales[pinchScaleIndex])
+                    while (pinchScaleIndex > 0 && pinchGesture.Scale < pinchScales[pinchScaleIndex - 1])
                     {
                         pinchScaleIndex--;
                     }
@@ -307,9 +307,12 @@ namespace MelviRix.Graph.Monitor
                 Rectangle[] rects;
                 Int32 childVisiableNum = GetChildVisiableNum();
                 CalcDigitalMeterXYWH(childVisiableNum, out rects);
-                for (int i = 0; i < childVisiableNum; ++i)
+                for (Int32 i = 0, j = 0; i < GetChildNum() && j < rects.Length; i++)
                 {
-                    children[i].Rect = rects[i];
+                    if (children[i].Visible)
+                    {
+                        children[i].Rect = rects[j++];
+                    }
                 }
             }
             // A画面の更新
@@ -439,14 +442,14 @@ namespace MelviRix.Graph.Monitor
             Int32 rectHeight;
             Int32 rectWidth = (Int32)(this.Rect.Width / PreColMax);
             Int32 overflowWidth = this.Rect.Width - rectWidth * (Int32)PreColMax;
-            this.hMargin = (Int32)(this.Rect.Width - (this.Rect.Width/ PreColMax) * PreColMax) / 2;
+            this.hMargin = (Int32)(this.Rect.Width - (this.Rect.Width/ (Int32)PreColMax) * PreColMax) / 2;
             if (this.Rect.Height - margin >= minHeight)
             {
                 if (this.Rect.Height / zoomrow >= minHeight)
                 {
                     rectHeight = (Int32)(this.Rect.Height / Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio));
                     // Rect分割が捨てる分の高さRectH * Row - く（マージンは無視で） つまり、その残りを両サイドマージンにあてる
-                    this.vMargin = (Int32)(this.Rect.Height - (this.Rect.Height / Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) * Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) / 2;
+                    this.vMargin = (Int32)(this.Rect.Height - (this.Rect.Height / (Int32)Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) * Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) / 2;
                     this.preRow = zoomrow;
                 }
                 else
@@ -454,7 +457,7 @@ namespace MelviRix.Graph.Monitor
                     this.preRow = row;
                     rectHeight = (Int32)(this.Rect.Height / Math.Ceiling(preRow - preRow * preoffsetRowRatio));
                     // Rect分割が捨てる分の高さRectH * Row - く（マージンは無視で） つまり、その残りを両サイドマージンにあてる
-                    this.vMargin = (Int32)(this.Rect.Height - (this.Rect.Height / Math.Ceiling(preRow - preRow * preoffsetRowRatio)) * Math.Ceiling(preRow - preRow * preoffsetRowRatio)) / 2;
+                    this.vMargin = (Int32)(this.Rect.Height - (this.Rect.Height / (Int32)Math.Ceiling(preRow - preRow * preoffsetRowRatio)) * Math.Ceiling(preRow - preRow * preoffsetRowRatio)) / 2;
                 }
             }
             else

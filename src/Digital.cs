@@ -288,6 +288,7 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
         private int GetBarPos(int barHeight, double min, double max, DataStatus statu ,double value)
         {
             int barPos = 0;
+            bool increasing = min <= max;
             // Swaps min and max if reversed and clamps the value, so the normal case always yields
             // a length inside the bar.
             LimitValue(ref min, ref max, ref value);
@@ -299,10 +300,10 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
                 case DataStatus.DataStatus_Bigger:
                     // Above range fills the bar for an increasing scale and empties it for an
                     // inverted one; Smaller mirrors this.
-                    barPos = min <= max ? barHeight : 0;
+                    barPos = increasing ? barHeight : 0;
                     break;
                 case DataStatus.DataStatus_Smaller:
-                    barPos = min > max ? barHeight : 0;
+                    barPos = !increasing ? barHeight : 0;
                     break;
                 default:
                     barPos = 0;

@@ -182,7 +182,7 @@ namespace MelviRix.Graph.Monitor
                 {
                    ZoomIn();
 
-                   while (pinchScaleIndex + 1 < pinchScales.Length && pinch.Scale > pinchScales[pinchScaleIndex])
+                   while (pinchScaleIndex + 1 < pinchScales.Length && pinch.Scale > pinchScales[pinchScaleIndex + 1])
                    {
                        pinchScaleIndex++;
                    }
@@ -192,7 +192,7 @@ namespace MelviRix.Graph.Monitor
                 {
                     ZoomOut();
                     
-                    while (pinchScaleIndex > 0 && (pinch.Scale < pinchScales[pinchScaleIndex]))
+                    while (pinchScaleIndex > 0 && (pinch.Scale < pinchScales[pinchScaleIndex - 1]))
                     {
                         pinchScaleIndex--;
                     }
@@ -295,11 +295,13 @@ namespace MelviRix.Graph.Monitor
 
                 CalcDigitalMeterXYWH(childVisiableNum, out digitalMeterSetsXYWH);
 
-                // This assumes the visible children are the first ones; unlike ArrangePrivate it
-                // does not skip hidden children.
-                for (int i = 0; i < childVisiableNum; i++)
+                // As in ArrangePrivate, visible children take the computed rectangles in order.
+                for (int i = 0, j = 0; i < GetChildNum() && j < digitalMeterSetsXYWH.Length; i++)
                 {
-                    children[i].Rect = digitalMeterSetsXYWH[i];
+                    if (children[i].Visible)
+                    {
+                        children[i].Rect = digitalMeterSetsXYWH[j++];
+                    }
                 }
             }
 
@@ -411,7 +413,7 @@ namespace MelviRix.Graph.Monitor
                 if (Height / zoomrow >= minHeight)
                 {
                     unitHeight = (int)(((double)Height / Math.Ceiling((double)zoomrow - zoomrow * preoffsetRowRatio)));
-                    vMargin = (int)(Height - Height / Math.Ceiling((double)zoomrow - zoomrow * preoffsetRowRatio)
+                    vMargin = (int)(Height - Height / (int)Math.Ceiling((double)zoomrow - zoomrow * preoffsetRowRatio)
                         * Math.Ceiling((double)zoomrow - zoomrow * preoffsetRowRatio)) / 2;
                     // preRow records the row count that ZoomIn and ZoomOut step through.
                     preRow = zoomrow;
@@ -420,7 +422,7 @@ namespace MelviRix.Graph.Monitor
                 {
                     preRow = row;
                     unitHeight = (int)(((double)Height / Math.Ceiling((double)preRow - preRow * preoffsetRowRatio)));
-                    vMargin = (int)(Height - Height / Math.Ceiling((double)preRow - preRow * preoffsetRowRatio)
+                    vMargin = (int)(Height - Height / (int)Math.Ceiling((double)preRow - preRow * preoffsetRowRatio)
                         * Math.Ceiling((double)preRow - preRow * preoffsetRowRatio)) / 2;
                 }
 
