@@ -47,10 +47,10 @@ namespace MelviRix.Graph.Monitor
 			Rectangle rect = new Rectangle();
 			GetLocation(ref rect);
 			
-            double reg = 0;
+            double value = 0;
             DataStatus status =  DataStatus.DataStatus_Invalid;
-            byte paramTrans = 0;
-            if (this.channel!=null) this.channel.GetData(ref reg, ref status, ref paramTrans);
+            byte alarmStatus = 0;
+            if (this.channel!=null) this.channel.GetData(ref value, ref status, ref alarmStatus);
             int xAlign = rect.Left;
             int yAlign = rect.Top;
             int w = rect.Width;
@@ -67,11 +67,11 @@ namespace MelviRix.Graph.Monitor
             {
                 h = w;
             }
-            // This reverses the conversion on line 61, turning the chosen diameter back into the
+            // This reverses the conversion above, turning the chosen diameter back into the
             // drawn height, so the block can be centred below.
             h = (int)((h+2)*(1+Math.Sin(Math.PI/ 4)) / 2);
-            xAlign += (int)((rect.Width - w)/ 2);
-            yAlign += (int)((rect.Height - h)/ 2);
+            xAlign += (rect.Width - w)/ 2;
+            yAlign += (rect.Height - h)/ 2;
            
 
             // The channel exposes exactly four alarm settings, by index 0 to 3.
@@ -90,11 +90,11 @@ namespace MelviRix.Graph.Monitor
                 }
                 // Scale labels use the decimals implied by the label step, not the channel's own
                 // decimal setting.
-                String format = GetFormat(this.strGrid);
+                string format = GetFormat(this.strGrid);
                 ChannelInfo info = this.channel.GetTagInfo().channelInfo;
                 // The meter is drawn only when a channel is set; with no channel nothing is
                 // painted here.
-                DrawAnalogMeter(drawContext, xAlign, yAlign, w, h, this.FontSize*2/3, (int)(this.FontSize/2), info.unit, format, this.min, this.max, this.grid, strGrid, status, reg, 4, alarmTypes, alarmValues);
+                DrawAnalogMeter(drawContext, xAlign, yAlign, w, h, this.FontSize*2/3, this.FontSize/2, info.unit, format, this.min, this.max, this.grid, strGrid, status, value, 4, alarmTypes, alarmValues);
             }
         }
 
@@ -187,11 +187,6 @@ namespace MelviRix.Graph.Monitor
         /// </summary>
         private void DrawRound(object drawContext, int x, int y, int width, int height)
         {
-            int left = x;
-            int right = x + width;
-            int top = y;
-            int bottom = y + height;
-
             // These are angles for 0% and 100% of the scale, independent of the real min and max.
             double angle1 = GetMeterAngle(0.0, 100.0, 0.0);
             double angle2 = GetMeterAngle(0.0, 100.0, 100.0);
@@ -210,14 +205,14 @@ namespace MelviRix.Graph.Monitor
 
             // The end and start points are swapped because DrawArc sweeps from its second point
             // back to its first.
-            DrawArc(drawContext, new Rectangle(left, top, right - left, bottom - top), xx2, yy2, xx1, yy1, skin.roundColor, 4);
+            DrawArc(drawContext, new Rectangle(x, y, width, height), xx2, yy2, xx1, yy1, skin.roundColor, 4);
         }
 
         private void DrawAnalogMeter(object drawContext, int x, int y, int width, int height, int fontSize, int smallFontSize, string unit,
             string format, double min, double max, double scale, double strScale, DataStatus status, double value, int alarmNum, AlarmType[] alarmTypes, double[] alarmValues)
         {
             // This turns the block height back into the circle diameter, matching the conversion
-            // on line 61.
+            // in DrawPrivate.
             height = (int)(height * 2.0 / (1 + Math.Sin(Math.PI / 4.0))) - 2;
 
             int yGap = fontSize/2;
@@ -300,8 +295,8 @@ namespace MelviRix.Graph.Monitor
                     hMin /= exp;
                     hMax /= exp;
                     hStrScale /= exp;
-                    String str1 = "x10";
-                    String str2 = ((int)intArrange).ToString();
+                    string str1 = "x10";
+                    string str2 = ((int)intArrange).ToString();
                     Size size1 = DrawIF.MeasureString(drawContext, str1, fontSize, MelviRix.Platform.FontStyle.Regular);
                     Size size2 = DrawIF.MeasureString(drawContext, str2, smallFontSize, MelviRix.Platform.FontStyle.Regular);
                     int arX = (int)cX - ((size1.Width+size2.Width+2)/2);
@@ -388,7 +383,7 @@ namespace MelviRix.Graph.Monitor
             double h = height / 2.0;
             double hMin = min - extScale0;
             double hMax = max + extScale0;
-            int hFontSize = (int)(fontSize / 2);
+            int hFontSize = fontSize / 2;
 
             // With a reversed scale the step is negative, so the window bounds are ordered before
             // comparing.
@@ -511,10 +506,6 @@ namespace MelviRix.Graph.Monitor
 
             {
                 PColor color = skin.tripColor;
-                int left = x;
-                int right = x + width;
-                int top = y;
-                int bottom = y + height;
                 double angle = GetMeterAngle(min, max, value);
                 double angle2;
                 double cX = x + width / 2.0;
@@ -541,7 +532,7 @@ namespace MelviRix.Graph.Monitor
 				// arc between equal points would give a zero or full-circle sweep.
 				if (xx1 != xx2 || yy1 != yy2)
 				{
-					Rectangle rect = new Rectangle(left, top, right - left, bottom - top);
+					Rectangle rect = new Rectangle(x, y, width, height);
 					// The points are ordered so the arc always covers the section between the
 					// limit and the chosen end, never the gap at the bottom.
 					if (angle < angle2)
@@ -583,10 +574,10 @@ namespace MelviRix.Graph.Monitor
             if (status == DataStatus.Open) value = totalMin;
 
             // The tip reaches the full half-size, while the base points sit at one tenth of it.
-            double a = width / (double)2.0;
-            double b = height / (double)2.0;
-            double c = width / (double)20;
-            double d = height / (double)20;
+            double a = width / 2.0;
+            double b = height / 2.0;
+            double c = width / 20.0;
+            double d = height / 20.0;
             double angle = GetMeterAngle(min, max, value);
 
             Point[] points = new Point[3];
