@@ -108,18 +108,18 @@ namespace MelviRix.Graph.Monitor
 
             Rectangle rect = new Rectangle();
             this.GetLocation(ref rect);
-            byte paramTrans = 0;
+            byte alarmStatus = 0;
             DataStatus status = default(DataStatus);
-            double reg = default(double);
+            double value = default(double);
             bool alarmOn = false;
             bool hold = false;
 
             if (this.channel != null)
             {
-                this.channel.GetData(ref reg, ref status, ref paramTrans);
-                // Any non-zero parameter transition counts as an active alarm and switches to the
+                this.channel.GetData(ref value, ref status, ref alarmStatus);
+                // Any non-zero alarm byte counts as an active alarm and switches to the
                 // red bitmap set.
-                alarmOn = (paramTrans > 0);
+                alarmOn = (alarmStatus > 0);
                 hold = this.channel.GetAlarmHold();
             }
 

@@ -360,12 +360,12 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
         private void GetValueAndUnitStr(out double value, out DataStatus status, out string valueStr, out string unitStr)
         {
             value = 0;
-            byte qlty = 0;
+            byte alarmStatus = 0;
             if (channel != null)
             {
                 // The channel writes status into the field, so with no channel the last status set
                 // is kept.
-                channel.GetData(ref value, ref statu, ref qlty);
+                channel.GetData(ref value, ref statu, ref alarmStatus);
             }
             status = statu;
             valueStr = "";

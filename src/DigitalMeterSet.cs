@@ -92,16 +92,16 @@ namespace MelviRix.Graph.Monitor
 
 			Rectangle rect = new Rectangle();
 			GetLocation(ref rect);
-			byte status = 0;
+			byte alarmStatus = 0;
 			bool hold = false;
 			bool alarmOn = false;
 			if (channel != null)
 			{
-				DataStatus status2 = default(DataStatus);
+				DataStatus status = default(DataStatus);
 				double value = 0;
-				channel.GetData(ref value, ref status2, ref status);
+				channel.GetData(ref value, ref status, ref alarmStatus);
 				// Any non-zero alarm byte counts as an alarm, whichever of the four levels is set.
-				alarmOn = status > 0;
+				alarmOn = alarmStatus > 0;
 				hold = channel.GetAlarmHold();
 			}
             

@@ -117,16 +117,16 @@ namespace MelviRix.Graph.Monitor
 			Rectangle rect = new Rectangle();
 			GetLocation(ref rect);
 
-			byte status = 0;
+			byte alarmStatus = 0;
 			bool alarmOn = false;
 			bool hold = false;
 			if (channel != null)
 			{
 				double value = 0;
-				DataStatus status2 = default(DataStatus);
-				channel.GetData(ref value, ref status2, ref status);
+				DataStatus status = default(DataStatus);
+				channel.GetData(ref value, ref status, ref alarmStatus);
 				// Each lamp tests only its own bit of the alarm byte: level 2 tests mask 4.
-				alarmOn = (status & (1 << level)) > 0;
+				alarmOn = (alarmStatus & (1 << level)) > 0;
 				hold = channel.GetAlarmHold();
 			}
 
