@@ -43,22 +43,20 @@ namespace MelviRix.Graph.Monitor
  
         public AnalogMeterSet(GraphObj parent = null, int x = 0, int y = 0, int width = 0, int height = 0, IChannel channel = null) : base(parent, x, y, width, height, 1, FillMode.NoFill)
         {
-            SKMeterSet meterSkin = default(SKMeterSet);
-            meterSkin.gradRadiusScale.hScale = 1.6f;
-            meterSkin.gradRadiusScale.vScale = 0.8f;
-            meterSkin.centerOffsetScale.hScale = 1.1f;
-            meterSkin.centerOffsetScale.vScale = 0.0f;
-            meterSkin.offsetScale.hScale = 0.1f;
-            meterSkin.offsetScale.vScale = 0.0f;
-            meterSkin.background = new PColor(DigitalColor.Back.R, DigitalColor.Back.G, DigitalColor.Back.B);
-            meterSkin.offset = new PColor(DigitalColor.Offset.R, DigitalColor.Offset.G, DigitalColor.Offset.B);
-            meterSkin.borderLine = new PColor(DigitalColor.BorderLine.R, DigitalColor.BorderLine.G, DigitalColor.BorderLine.B);
-            meterSkin.bmpHeight = 200;
-            meterSkin.bmpWidth = 200;
+            skin.gradRadiusScale.hScale = 1.6f;
+            skin.gradRadiusScale.vScale = 0.8f;
+            skin.centerOffsetScale.hScale = 1.1f;
+            skin.centerOffsetScale.vScale = 0.0f;
+            skin.offsetScale.hScale = 0.1f;
+            skin.offsetScale.vScale = 0.0f;
+            skin.background = new PColor(DigitalColor.Back.R, DigitalColor.Back.G, DigitalColor.Back.B);
+            skin.offset = new PColor(DigitalColor.Offset.R, DigitalColor.Offset.G, DigitalColor.Offset.B);
+            skin.borderLine = new PColor(DigitalColor.BorderLine.R, DigitalColor.BorderLine.G, DigitalColor.BorderLine.B);
+            skin.bmpHeight = 200;
+            skin.bmpWidth = 200;
             // flashNum is the number of gradient frames per bitmap set. Both arrays are sized by
             // it.
-            meterSkin.flashNum = 10;
-            this.skin = meterSkin;
+            skin.flashNum = 10;
 
             this.channel = channel;
             this.BackColor = this.skin.background;
@@ -131,58 +129,58 @@ namespace MelviRix.Graph.Monitor
         public override void ArrangePrivate()
         {
             // タイトル矩形計算
-            int height1 = (int)(Rect.Height * titleHeightRatio);
+            int titleHeight = (int)(Rect.Height * titleHeightRatio);
             // The title and the readout each take one eighth of the panel height.
-            int height3 = (int)(Rect.Height * digitHeightRatio);
+            int digitHeight = (int)(Rect.Height * digitHeightRatio);
             int lMargin = margin;
             int tMargin = margin;
 
-            title.Rect = new Rectangle(lMargin, tMargin, Rect.Width - margin*2, height1);
+            title.Rect = new Rectangle(lMargin, tMargin, Rect.Width - margin*2, titleHeight);
 
             // メータ矩形計算
             int lMeter = margin;
-            int tMeter = height1 + margin * 2;
-            int height2 = 0;
-            int height4 = 0;
+            int tMeter = titleHeight + margin * 2;
+            int signalSize = 0;
+            int meterHeight = 0;
 
 
             if (this.showAlarm)
             {
-                height2 = height1;
+                signalSize = titleHeight;
                 // Lamps are square with the title's height, but they shrink so that four of them
                 // plus 15 px fit in the width.
-                if (height2 * signalNum + 15 > Rect.Width)
+                if (signalSize * signalNum + 15 > Rect.Width)
                 {
-                    height2 = (Rect.Width - 15) / signalNum;
+                    signalSize = (Rect.Width - 15) / signalNum;
                 }
                 // The meter gets whatever height remains after the title, lamps, readout and 15 px
                 // of margins.
-                height4 = Rect.Height - height1 - height2 - height3 - 15;
-                meter.Rect = new Rectangle(lMeter, tMeter, Rect.Width - margin*2, height4);
-                digital.Rect = new Rectangle(lMeter, tMeter + height4 + margin*2, Rect.Width - margin*2, height3);
+                meterHeight = Rect.Height - titleHeight - signalSize - digitHeight - 15;
+                meter.Rect = new Rectangle(lMeter, tMeter, Rect.Width - margin*2, meterHeight);
+                digital.Rect = new Rectangle(lMeter, tMeter + meterHeight + margin*2, Rect.Width - margin*2, digitHeight);
 
                 for (int i = 0; i < signalNum; i++)
                 {
-                    int signalTop = Rect.Height - tMargin - height2;
+                    int signalTop = Rect.Height - tMargin - signalSize;
                     // Leftover width is shared evenly as a gap between lamps, with half a gap
                     // before the first one.
-                    int signalOffsetX = (Rect.Width - 15 - height2 * signalNum)/ signalNum;
-                    int signalLeft = signalOffsetX/2 + (tMargin + height2 + signalOffsetX) * i + tMargin;
-                    signal[i].Rect = new Rectangle(signalLeft, signalTop, height2, height2);
+                    int signalOffsetX = (Rect.Width - 15 - signalSize * signalNum)/ signalNum;
+                    int signalLeft = signalOffsetX/2 + (tMargin + signalSize + signalOffsetX) * i + tMargin;
+                    signal[i].Rect = new Rectangle(signalLeft, signalTop, signalSize, signalSize);
                 }
             }
             else
             {
-                height2 = 0;
+                signalSize = 0;
                 // Without lamps, 12 px of margin are reserved instead of 15, and the lamps
                 // collapse to zero size.
-                height4 = Rect.Height - height1 - height2 - height3 - 12;
+                meterHeight = Rect.Height - titleHeight - signalSize - digitHeight - 12;
 
-                meter.Rect = new Rectangle(lMeter, tMeter, Rect.Width - margin*2, height4);
-                digital.Rect = new Rectangle(lMeter, tMeter + height4 + margin*2, Rect.Width - margin*2, height3);
+                meter.Rect = new Rectangle(lMeter, tMeter, Rect.Width - margin*2, meterHeight);
+                digital.Rect = new Rectangle(lMeter, tMeter + meterHeight + margin*2, Rect.Width - margin*2, digitHeight);
 
 
-                for (int i = 0; i < signalNum; i++) signal[i].Rect = new Rectangle(0, 0, height2, height2);
+                for (int i = 0; i < signalNum; i++) signal[i].Rect = new Rectangle(0, 0, signalSize, signalSize);
             }
         }
 
@@ -192,18 +190,18 @@ namespace MelviRix.Graph.Monitor
             // and counts 10..17 map back to frames 8..1, so the ends are not shown twice.
             int period = (skin.flashNum * 2) - 2;
             // The pane's flash counter is divided by 2, so the frame advances every second tick.
-            int no = GetPane().flashCounter / meterSetUpdateFreq % period;
+            int loop = GetPane().flashCounter / meterSetUpdateFreq % period;
             // Without hold, a fixed middle frame is shown: (10-1)/2 = 4.
-            int normalNo = (skin.flashNum - 1)/meterSetUpdateFreq;
+            int bitmapIndex = (skin.flashNum - 1)/ 2;
 
             if (hold)
             {
                 // Only while the alarm is held does the background animate.
-                normalNo = no % skin.flashNum;
-                if (no >= skin.flashNum) normalNo = skin.flashNum - 2 - normalNo;
+                bitmapIndex = loop % skin.flashNum;
+                if (loop >= skin.flashNum) bitmapIndex = skin.flashNum - 2 - bitmapIndex;
             }
 
-            PBitmap bmp = alarmOn ? alarmFlashBitmaps[normalNo] : normalFlashBitmaps[normalNo];
+            PBitmap bmp = alarmOn ? alarmFlashBitmaps[bitmapIndex] : normalFlashBitmaps[bitmapIndex];
             DrawIF.DrawBitmap(dc, bmp, rect, new Rectangle(0, 0, skin.bmpWidth, skin.bmpHeight));
             DrawIF.DrawRectangle(dc, new PColor(127, 255, 0), rect);
         }
