@@ -125,12 +125,12 @@ namespace MelviRix.Graph.Monitor
 			if (showAlarm)
 				signalLenth = (width - 15) / signalNum;
 
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < signalNum; i++)
 			{
 				int x = margin;
 				// Leftover height after four lamps and a 15 pixel reserve, shared into four gaps;
 				// y puts half a gap above the first lamp.
-				int interval = (Rect.Height - 15 - signalLenth * 4) / 4;
+				int interval = (Rect.Height - 15 - signalLenth * signalNum) / signalNum;
 				int y = interval / 2 + (margin + signalLenth + interval) * i + margin;
 				signal[i].Rect = new Rectangle(x, y, signalLenth, signalLenth);
 			}
@@ -155,7 +155,7 @@ namespace MelviRix.Graph.Monitor
 			// a row.
 			int flashTimes = skin.flashNum * 2 - 2;
 			// Halving the pane counter makes each frame last two ticks of flashCounter.
-			int loop = GetPane().flashCounter / 2 % flashTimes;
+			int loop = GetPane().flashCounter / meterSetUpdateFreq % flashTimes;
 			// Without a held alarm the background stays on the middle frame, index 4 for ten
 			// frames.
 			int bitmapIndex = (skin.flashNum - 1) / 2;
