@@ -2,6 +2,7 @@ using System;
 using MelviRix.Graph.Core;
 using MelviRix.Graph.Core.UI;
 using MelviRix.Platform;
+using MelviRix.Platform.Drawer;
 using System.Drawing;
 using MelviRix.Data.Core;
 using MelviRix.Data;
@@ -15,8 +16,6 @@ namespace MelviRix.Graph.Monitor
         private const int meterSetUpdateFreq = 2;
         /// <summary>水平、垂直方向のマージン（横画素数／縦画素数）</summary>
         private const int margin = 4;
-        /// <summary>グループ数</summary>
-        private const int groupNum = 50;
         /// <summary>プロバイダー</summary>
         private IDataProvider dataProvider;
         /// <summary>水平方向のマージン</summary>
@@ -40,13 +39,13 @@ namespace MelviRix.Graph.Monitor
         /// <summary>前回の行数</summary>
         private int preRow;
         /// <summary>サイズ変更フラグ</summary>
-        private Boolean sizeChangeFlag;
+        private bool sizeChangeFlag;
         /// <summary>前回のサイズ</summary>
         private Size preSize;
         /// <summary>最小の高さ</summary>
         private const int minHeight = 140;
         /// <summary>アラーム表示するか</summary>
-        private Boolean showAlarm;
+        private bool showAlarm;
         /// <summary>PinchScale</summary>
         private int pinchScaleIndex;
         /// <summary>PinchScale配列</summary>
@@ -78,8 +77,8 @@ namespace MelviRix.Graph.Monitor
             this.pinchScaleIndex = 3;
             this.pinchScales = new float[] { 0.4f, 0.6f, 0.8f, 1f, 1.2f, 1.4f, 1.6f, 1.8f };
             this.widthHeightRatio = 0.8;
-            this.BackColor = new PColor((int)DigitalColor.BoardBack.R, (int)DigitalColor.BoardBack.G, (int)DigitalColor.BoardBack.B);
-            this.fillMode = MelviRix.Platform.FillMode.Fill;
+            this.BackColor = new PColor(DigitalColor.BoardBack.R, DigitalColor.BoardBack.G, DigitalColor.BoardBack.B);
+            this.fillMode = FillMode.Fill;
             this.borderWidth = borderWidth;
             this.CreateDigitalMeterSets();
         }
@@ -88,12 +87,12 @@ namespace MelviRix.Graph.Monitor
         /// 描画
         /// </summary>
         /// <param name="dc"></param>
-        public override void DrawPrivate(Object dc)
+        public override void DrawPrivate(object dc)
         {
             Rectangle rect = new Rectangle();
             this.GetLocation(ref rect);
-            PColor white, black;
-            DrawHelper.GetShadeColor(BackColor, out white, out black);
+            PColor light, dark;
+            DrawHelper.GetShadeColor(BackColor, out light, out dark);
 
             if ((borderWidth & 0x10000) > 0)
             {
@@ -101,25 +100,25 @@ namespace MelviRix.Graph.Monitor
                 bdw /= 2;
                 if (fillMode == FillMode.Fill)
                 {
-                    MelviRix.Platform.Drawer.DrawIF.FillShadowedRect(dc, rect, bdw, BackColor, black, black);
+                    DrawIF.FillShadowedRect(dc, rect, bdw, BackColor, dark, dark);
                 }
                 else
                 {
-                    MelviRix.Platform.Drawer.DrawIF.DrawShadowedRect(dc, rect, bdw, black, black);
+                    DrawIF.DrawShadowedRect(dc, rect, bdw, dark, dark);
                 }
                 rect.Inflate(-bdw, -bdw);
-                MelviRix.Platform.Drawer.DrawIF.DrawShadowedRect(dc, rect, bdw, black, black);
+                DrawIF.DrawShadowedRect(dc, rect, bdw, dark, dark);
             }
             else
             {
                 int bdw = (borderWidth & 0xffff);
-                if (fillMode == MelviRix.Platform.FillMode.Fill)
+                if (fillMode == FillMode.Fill)
                 {
-                    MelviRix.Platform.Drawer.DrawIF.FillShadowedRect(dc, rect, bdw, BackColor, black, black);
+                    DrawIF.FillShadowedRect(dc, rect, bdw, BackColor, dark, dark);
                 }
                 else
                 {
-                    MelviRix.Platform.Drawer.DrawIF.DrawShadowedRect(dc, rect, bdw, black, black);
+                    DrawIF.DrawShadowedRect(dc, rect, bdw, dark, dark);
                 }
             }
         }
@@ -155,9 +154,9 @@ namespace MelviRix.Graph.Monitor
             if (CalcSuitableRowColumn())
             {
                 Rectangle[] rects;
-                Int32 childVisiableNum = GetChildVisiableNum();
+                int childVisiableNum = GetChildVisiableNum();
                 CalcDigitalMeterXYWH(childVisiableNum, out rects);
-                for (Int32 i = 0, j = 0; i < GetChildNum() && j < rects.Length; i++)
+                for (int i = 0, j = 0; i < GetChildNum() && j < rects.Length; i++)
                 {
                     if (children[i].Visible)
                     {
@@ -305,9 +304,9 @@ namespace MelviRix.Graph.Monitor
             if (CalcSuitableRowColumn())
             {
                 Rectangle[] rects;
-                Int32 childVisiableNum = GetChildVisiableNum();
+                int childVisiableNum = GetChildVisiableNum();
                 CalcDigitalMeterXYWH(childVisiableNum, out rects);
-                for (Int32 i = 0, j = 0; i < GetChildNum() && j < rects.Length; i++)
+                for (int i = 0, j = 0; i < GetChildNum() && j < rects.Length; i++)
                 {
                     if (children[i].Visible)
                     {
@@ -433,31 +432,31 @@ namespace MelviRix.Graph.Monitor
         /// </summary>
         /// <param name="childVisiableNum">表示中のメータ数</param>
         /// <param name="rects">XYWH値の配列</param>
-        private void CalcDigitalMeterXYWH(Int32 childVisiableNum, out Rectangle[] rects)
+        private void CalcDigitalMeterXYWH(int childVisiableNum, out Rectangle[] rects)
         {
             rects = new Rectangle[childVisiableNum];
             CalcRow(childVisiableNum);
             // ColがColRatioによって行ごとに変化する
             double PreColMax = Math.Ceiling(column - column * preoffsetColRatio);
-            Int32 rectHeight;
-            Int32 rectWidth = (Int32)(this.Rect.Width / PreColMax);
-            Int32 overflowWidth = this.Rect.Width - rectWidth * (Int32)PreColMax;
-            this.hMargin = (Int32)(this.Rect.Width - (this.Rect.Width/ (Int32)PreColMax) * PreColMax) / 2;
+            int rectHeight;
+            int rectWidth = (int)(this.Rect.Width / PreColMax);
+            int overflowWidth = this.Rect.Width - rectWidth * (int)PreColMax;
+            this.hMargin = (int)(this.Rect.Width - (this.Rect.Width/ (int)PreColMax) * PreColMax) / 2;
             if (this.Rect.Height - margin >= minHeight)
             {
                 if (this.Rect.Height / zoomrow >= minHeight)
                 {
-                    rectHeight = (Int32)(this.Rect.Height / Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio));
+                    rectHeight = (int)(this.Rect.Height / Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio));
                     // Rect分割が捨てる分の高さRectH * Row - く（マージンは無視で） つまり、その残りを両サイドマージンにあてる
-                    this.vMargin = (Int32)(this.Rect.Height - (this.Rect.Height / (Int32)Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) * Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) / 2;
+                    this.vMargin = (int)(this.Rect.Height - (this.Rect.Height / (int)Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) * Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) / 2;
                     this.preRow = zoomrow;
                 }
                 else
                 {
                     this.preRow = row;
-                    rectHeight = (Int32)(this.Rect.Height / Math.Ceiling(preRow - preRow * preoffsetRowRatio));
+                    rectHeight = (int)(this.Rect.Height / Math.Ceiling(preRow - preRow * preoffsetRowRatio));
                     // Rect分割が捨てる分の高さRectH * Row - く（マージンは無視で） つまり、その残りを両サイドマージンにあてる
-                    this.vMargin = (Int32)(this.Rect.Height - (this.Rect.Height / (Int32)Math.Ceiling(preRow - preRow * preoffsetRowRatio)) * Math.Ceiling(preRow - preRow * preoffsetRowRatio)) / 2;
+                    this.vMargin = (int)(this.Rect.Height - (this.Rect.Height / (int)Math.Ceiling(preRow - preRow * preoffsetRowRatio)) * Math.Ceiling(preRow - preRow * preoffsetRowRatio)) / 2;
                 }
             }
             else
@@ -467,18 +466,18 @@ namespace MelviRix.Graph.Monitor
             }
             
             Rectangle r;
-            Boolean flag = true;
-            for (Int32 row = 0; row < this.zoomrow && flag; ++row)
+            bool flag = true;
+            for (int row = 0; row < this.zoomrow && flag; ++row)
             {
                 Rectangle rect = new Rectangle(0, rectHeight * row, rectWidth, rectHeight);
-                for (Int32 col = 0; col < PreColMax; ++col)
+                for (int col = 0; col < PreColMax; ++col)
                 {
                     if (row * PreColMax + col < rects.Length)
                     {
                         r = rect;
                         r.Inflate(-1, -1);
-                        rects[row * (Int32)PreColMax + col] = r;
-                        rect.Offset(rectWidth + (col < (Int32)(PreColMax - overflowWidth) ? 0 : 1), 0);
+                        rects[row * (int)PreColMax + col] = r;
+                        rect.Offset(rectWidth + (col < (int)(PreColMax - overflowWidth) ? 0 : 1), 0);
                     }
                     else
                     {
@@ -486,7 +485,7 @@ namespace MelviRix.Graph.Monitor
                     }
                 }
             }
-            Int32 newHeight = rectHeight * this.zoomrow + vMargin * 2;
+            int newHeight = rectHeight * this.zoomrow + vMargin * 2;
             SetVSize(this.Rect.Width, newHeight);
         }
 
@@ -495,7 +494,7 @@ namespace MelviRix.Graph.Monitor
         /// </summary>
         /// <param name="tagNum"></param>
         /// <param name="rects"></param>
-        private void InitDigitalMeterXYWH(Int32 tagNum, out Rectangle[] rects)
+        private void InitDigitalMeterXYWH(int tagNum, out Rectangle[] rects)
         {
             rects = new Rectangle[tagNum];
             for (int i = 0; i < rects.Length; ++i)
@@ -508,9 +507,9 @@ namespace MelviRix.Graph.Monitor
         /// 縦・横の個数（行数、列数）を設定
         /// </summary>
         /// <returns>成功したかどうか</returns>
-        private Boolean CalcSuitableRowColumn()
+        private bool CalcSuitableRowColumn()
         {
-            Boolean isCorrectSetting = false;
+            bool isCorrectSetting = false;
             Rect.Inflate(-margin, -margin);
             // サイズが0ならエラー
             if (Rect.Width > 0)
@@ -574,7 +573,7 @@ namespace MelviRix.Graph.Monitor
                 col = childVisiableNum;
             }
 
-            int prefirstCol = col;                                        // 実際の列数
+            int suitableColumn = col;                                        // 実際の列数
             for (int iCol = col; iCol > 0; iCol--)
             {
                 //1行のセッティング譜。もし、1行にしきれるなら、そっちの設定方が良い
@@ -584,7 +583,7 @@ namespace MelviRix.Graph.Monitor
 
                 if (fitRow >= ((childVisiableNum + iCol - 1) / iCol))          // 行とch数あってるかしらん
                 {
-                    prefirstCol = iCol;
+                    suitableColumn = iCol;
                     suitableRow = (childVisiableNum + iCol - 1) / iCol;
                 }
                 else
@@ -596,15 +595,15 @@ namespace MelviRix.Graph.Monitor
                     break;
                 }
             }
-            column = prefirstCol;
+            column = suitableColumn;
             row = suitableRow;
         }
 
-        private void CalcRow(Int32 childVisiableNum)
+        private void CalcRow(int childVisiableNum)
         {
             // ColがColRatioによって行ごとに変化する
             double PreColMax = Math.Ceiling(column - column * preoffsetColRatio);
-            zoomrow = (Int32)Math.Ceiling(childVisiableNum / PreColMax);
+            zoomrow = (int)Math.Ceiling(childVisiableNum / PreColMax);
         }
 
         /// <summary>
@@ -627,9 +626,9 @@ namespace MelviRix.Graph.Monitor
         private void CreateDigitalMeterSets()
         {
             Rectangle[] rects;
-            this.InitDigitalMeterXYWH(groupNum, out rects);
+            this.InitDigitalMeterXYWH(DataHelper.NUM_WavePerGroup, out rects);
 
-            for (Int32 i = 0; i < groupNum; ++i)
+            for (int i = 0; i < DataHelper.NUM_WavePerGroup; ++i)
             {
                 AnalogMeterSet meterSet = new AnalogMeterSet(this, rects[i].Left, rects[i].Top, rects[i].Width, rects[i].Height, null);
                 meterSet.Visible = false;
@@ -642,7 +641,7 @@ namespace MelviRix.Graph.Monitor
         /// <param name="provider">プロバイダ</param>
         /// <param name="logicalChNo">ロジカルChNo</param>
         /// <returns>タグ情報</returns>
-        private static TagInfo GetProviderTag(IDataProvider provider, Int64 logicalChNo)
+        private static TagInfo GetProviderTag(IDataProvider provider, long logicalChNo)
         {
             TagInfo tag = null;
             for (int i = 0; i < provider.TagNum && tag == null; ++i)
