@@ -397,7 +397,7 @@ namespace MelviRix.Graph.Monitor
             int unitWidth = (int)(((double)Width / calColumn));
             // Leftover pixels go one each to the rightmost tiles, so the row fills the full width.
             int unitWidthModValue = Width - unitWidth * calColumn;
-            hMargin = (int)(Width - Width / calColumn * calColumn) / 2;
+            hMargin = (Width - Width / calColumn * calColumn) / 2;
 
             int unitHeight;
             // Below the minimum tile height, tiles get zero height instead of being squeezed.
@@ -412,18 +412,18 @@ namespace MelviRix.Graph.Monitor
                 // count from layout is used and the panel scrolls.
                 if (Height / zoomrow >= minHeight)
                 {
-                    unitHeight = (int)(((double)Height / Math.Ceiling((double)zoomrow - zoomrow * preoffsetRowRatio)));
-                    vMargin = (int)(Height - Height / (int)Math.Ceiling((double)zoomrow - zoomrow * preoffsetRowRatio)
-                        * Math.Ceiling((double)zoomrow - zoomrow * preoffsetRowRatio)) / 2;
+                    unitHeight = (int)(((double)Height / Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)));
+                    vMargin = (int)(Height - Height / (int)Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)
+                        * Math.Ceiling(zoomrow - zoomrow * preoffsetRowRatio)) / 2;
                     // preRow records the row count that ZoomIn and ZoomOut step through.
                     preRow = zoomrow;
                 }
                 else
                 {
                     preRow = row;
-                    unitHeight = (int)(((double)Height / Math.Ceiling((double)preRow - preRow * preoffsetRowRatio)));
-                    vMargin = (int)(Height - Height / (int)Math.Ceiling((double)preRow - preRow * preoffsetRowRatio)
-                        * Math.Ceiling((double)preRow - preRow * preoffsetRowRatio)) / 2;
+                    unitHeight = (int)(((double)Height / Math.Ceiling(preRow - preRow * preoffsetRowRatio)));
+                    vMargin = (int)(Height - Height / (int)Math.Ceiling(preRow - preRow * preoffsetRowRatio)
+                        * Math.Ceiling(preRow - preRow * preoffsetRowRatio)) / 2;
                 }
 
             }
@@ -433,14 +433,14 @@ namespace MelviRix.Graph.Monitor
             for (int r = 0; r < zoomrow && isRectsOver; r++)
             {
                 Rectangle rectRaw = new Rectangle(0, unitHeight * r, unitWidth, unitHeight);
-                for (int c = 0; c < (int)calColumn; c++)
+                for (int c = 0; c < calColumn; c++)
                 {
-                    if (r * (int)calColumn + c < rects.Length)
+                    if (r * calColumn + c < rects.Length)
                     {
                         rect = rectRaw;
                         rect.Inflate(-1, -1);
-                        rects[r * (int)calColumn + c] = rect;
-                        rectRaw.Offset(unitWidth + (c >= (int)(calColumn - unitWidthModValue) ? 1 : 0), 0);
+                        rects[r * calColumn + c] = rect;
+                        rectRaw.Offset(unitWidth + (c >= calColumn - unitWidthModValue ? 1 : 0), 0);
                     }
                     else
                     {
@@ -506,48 +506,48 @@ namespace MelviRix.Graph.Monitor
         }
         private void CalcSuitableRowColumn(int width, int height, int childVisiableNum, double childWidthHeightRatio, int margin, out int column, out int row)
         {
-            int row_ = 0;
+            int suitableRow = 0;
             int calMinWidth = (int)(minHeight * childWidthHeightRatio + 0.5);
             // Most columns that fit at the minimum tile width, at least one and no more than there
             // are tiles.
-            int column_ = (width + margin) / (calMinWidth + margin);
-            if (column_ <= 0)
+            int col = (width + margin) / (calMinWidth + margin);
+            if (col <= 0)
             {
-                column_ = 1;
+                col = 1;
             }
 
-            if (column_ > childVisiableNum)
+            if (col > childVisiableNum)
             {
-                column_ = childVisiableNum;
+                col = childVisiableNum;
             }
 
-            int column_1 = column_;
+            int suitableColumn = col;
 
             // Tries fewer columns one at a time, keeping the fewest that still fit every row in
             // the height; when one fails the scan stops.
-            for (int c = column_; c > 0; c--)
+            for (int c = col; c > 0; c--)
             {
                 int unitWidth = Math.Max((int)(((width + margin) / c - margin) / childWidthHeightRatio + 0.5), minHeight);
-                int height_ = (height + margin) / (unitWidth + margin);
-                if (height_ >= (childVisiableNum + c - 1) / c)
+                int fitRow = (height + margin) / (unitWidth + margin);
+                if (fitRow >= (childVisiableNum + c - 1) / c)
                 {
-                    column_1 = c;
-                    row_ = (childVisiableNum + c - 1) / c;
+                    suitableColumn = c;
+                    suitableRow = (childVisiableNum + c - 1) / c;
                 }
                 else
                 {
                     // If even the widest layout does not fit, rows take what the height holds, at
                     // least one, and the rest scroll.
-                    if (row_ == 0 && childVisiableNum > 0)
+                    if (suitableRow == 0 && childVisiableNum > 0)
                     {
-                        row_ = Math.Max(height_, 1);
+                        suitableRow = Math.Max(fitRow, 1);
                     }
                     break;
                 }
             }
 
-            column = column_1;
-            row = row_;
+            column = suitableColumn;
+            row = suitableRow;
         }
 
         private void CalcRow(int childVisiableNum)
