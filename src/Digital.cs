@@ -156,7 +156,7 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
             if (dc != null)
             {
                 string unitStr = GetOriginalUnit();
-                CalcSuitableUnitFontSize(dc, GetOriginalUnit());
+                CalcSuitableUnitFontSize(dc, unitStr);
                 Rectangle valueRect, barRect, unitRect;
                 CalcDrawRect(0, DataStatus.DataStatus_Normal, unitStr, out valueRect, out unitRect, out barRect);
 
@@ -334,19 +334,13 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
         /// </summary>
         private double GetPositionFromMin(int distance, double min, double max, double value)
         {
-            double pos = 0;
             //値が同じ→0or最大バー
-            pos = (max != min && IsValid(max) && IsValid(min)) ? Math.Floor((value - min) / (max - min) * (double)distance + 0.5) : pos;
-
-            return pos;
+            return (max != min && IsValid(max) && IsValid(min)) ? Math.Floor((value - min) / (max - min) * distance + 0.5) : 0;
         }
         private double GetPositionFromMax(int distance, double min, double max, double value)
         {
-            double pos = 0;
             //値が同じ→0or最大バー
-            pos = (max != min && IsValid(max) && IsValid(min)) ? Math.Floor((value - max) / (min - max) * (double)distance+0.5) : pos;
-
-            return pos;
+            return (max != min && IsValid(max) && IsValid(min)) ? Math.Floor((value - max) / (min - max) * distance+0.5) : 0;
         }
 
         private bool IsValid(double value)
@@ -408,7 +402,7 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
             string valueFormat = "";
             if (channel != null)
             {
-                int deciPos = (int)channel.GetDeciPos();
+                int deciPos = channel.GetDeciPos();
                 if (valueFormatType == DigitFormat.FFormat)
                 {                   
                     // The channel's decimal count sets the digits; with no channel four fixed
