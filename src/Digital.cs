@@ -110,19 +110,18 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
             unitRect = new Rectangle(0, Height - unitHeight, Width, unitHeight);
             Rectangle barRectTemp = new Rectangle(0, 0, this.Width, Height - unitHeight);
 
-            // The bar length is measured along the width above the unit band, not along the height
-            // despite the parameter name.
-            int barHeight = GetBarPos(barRectTemp.Width, min, max, status, value);
-            int barHeight1 = (int)(calWidth * barHeightRatio);
+            // The bar length is measured along the width above the unit band.
+            int barLength = GetBarPos(barRectTemp.Width, min, max, status, value);
+            int barHeight = (int)(calWidth * barHeightRatio);
 
             // The bar sits along the bottom edge of the area above the unit, starting at the left,
             // with its length proportional to the value.
-            barRect = new Rectangle(barRectTemp.Left, barRectTemp.Bottom - barHeight1, barHeight,barHeight1);
+            barRect = new Rectangle(barRectTemp.Left, barRectTemp.Bottom - barHeight, barLength,barHeight);
 
 
             // The value text fills the space above the bar, so the three rectangles stack without
             // overlapping.
-            valueRect = new Rectangle(barRectTemp.Left, barRectTemp.Top, barRectTemp.Width, barRectTemp.Bottom - barHeight1);
+            valueRect = new Rectangle(barRectTemp.Left, barRectTemp.Top, barRectTemp.Width, barRectTemp.Bottom - barHeight);
         }
 
         public override void ArrangePrivate()
@@ -282,10 +281,10 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
         }
 
         /// <summary>
-        /// Returns a length from 0 to barHeight; out-of-range states pin the bar to full or empty,
+        /// Returns a length from 0 to barLength; out-of-range states pin the bar to full or empty,
         /// and unknown states give 0.
         /// </summary>
-        private int GetBarPos(int barHeight, double min, double max, DataStatus statu ,double value)
+        private int GetBarPos(int barLength, double min, double max, DataStatus statu ,double value)
         {
             int barPos = 0;
             bool increasing = min <= max;
@@ -295,15 +294,15 @@ out Rectangle valueRect, out Rectangle unitRect, out Rectangle barRect)
             switch (statu)
             {
                 case DataStatus.DataStatus_Normal:
-                    barPos =(int)GetPositionFromMin(barHeight, min, max, value);
+                    barPos =(int)GetPositionFromMin(barLength, min, max, value);
                     break;
                 case DataStatus.DataStatus_Bigger:
                     // Above range fills the bar for an increasing scale and empties it for an
                     // inverted one; Smaller mirrors this.
-                    barPos = increasing ? barHeight : 0;
+                    barPos = increasing ? barLength : 0;
                     break;
                 case DataStatus.DataStatus_Smaller:
-                    barPos = !increasing ? barHeight : 0;
+                    barPos = !increasing ? barLength : 0;
                     break;
                 default:
                     barPos = 0;
